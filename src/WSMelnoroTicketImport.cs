@@ -115,6 +115,7 @@ namespace WSMelnoroTicketImport
 
                     XmlDocument doc = new XmlDocument();
                     doc.Load(reader);
+                    reader.Close();
 
                     XmlNodeList nodes = doc.SelectNodes("/Tarih_Date/Currency[@Kod ='" + ParaBirimi + "']/ForexSelling");
 
@@ -127,6 +128,7 @@ namespace WSMelnoroTicketImport
 
                     XmlDocument doc = new XmlDocument();
                     doc.Load(reader);
+                    reader.Close();
 
                     XmlNodeList nodes = doc.SelectNodes("/Tarih_Date/Currency[@Kod ='" + ParaBirimi + "']/ForexSelling");
 
