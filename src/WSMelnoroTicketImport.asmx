@@ -1,0 +1,1 @@
+<%@ WebService Language="C#" CodeBehind="WSMelnoroTicketImport.cs" Class="WSMelnoroTicketImport.MelnoroTicketImport" %>
