@@ -28,6 +28,7 @@ namespace Stubs
     {
         static readonly byte[] IntType = { 0x26, 4 };
         static readonly Encoding Turkish = Encoding.GetEncoding(1254);
+        static readonly DateTime Epoch = new DateTime(1900, 1, 1);
 
         public readonly List<Dictionary<string, Field>> Tickets = new List<Dictionary<string, Field>>();
         public readonly List<Dictionary<string, Field>> Flights = new List<Dictionary<string, Field>>();
@@ -203,7 +204,7 @@ namespace Stubs
                 pos += 1 + msg[pos] * 2;
                 p.Output = (msg[pos++] & 0x01) != 0;
 
-                bool text = msg[pos] == 0xE7 || msg[pos] == 0xA7;
+                bool text = IsText(msg[pos]);
                 p.Type = msg.Skip(pos).Take(text ? 8 : 2).ToArray();
                 pos += p.Type.Length;
 
@@ -335,7 +336,7 @@ namespace Stubs
                 case 0x6E:
                     return ((long)BitConverter.ToInt32(b, pos) << 32 | BitConverter.ToUInt32(b, pos + 4)) / 10000m;
                 case 0x6F:
-                    return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(b, pos)).AddMilliseconds(BitConverter.ToUInt32(b, pos + 4) * 10 / 3.0);
+                    return Epoch.AddDays(BitConverter.ToInt32(b, pos)).AddMilliseconds(BitConverter.ToUInt32(b, pos + 4) * 10 / 3.0);
                 default:
                     return length == 4 ? (object)BitConverter.ToInt32(b, pos) : BitConverter.ToInt64(b, pos);
             }
@@ -343,10 +344,8 @@ namespace Stubs
 
         private static byte[] Encode(byte[] type, object value)
         {
-            bool text = type[0] == 0xE7 || type[0] == 0xA7;
-
             if (value == null)
-                return text ? new byte[] { 0xFF, 0xFF } : new byte[] { 0 };
+                return IsText(type[0]) ? new byte[] { 0xFF, 0xFF } : new byte[] { 0 };
 
             byte[] b;
 
@@ -365,7 +364,7 @@ namespace Stubs
                     break;
                 case 0x6F:
                     DateTime d = Convert.ToDateTime(value, CultureInfo.InvariantCulture);
-                    b = BitConverter.GetBytes((d.Date - new DateTime(1900, 1, 1)).Days)
+                    b = BitConverter.GetBytes((d.Date - Epoch).Days)
                         .Concat(BitConverter.GetBytes((uint)Math.Round(d.TimeOfDay.TotalMilliseconds * 0.3))).ToArray();
                     break;
                 default:
@@ -376,13 +375,19 @@ namespace Stubs
             return new[] { (byte)b.Length }.Concat(b).ToArray();
         }
 
+        // NVarChar and VarChar: a USHORT length and a collation in the type info, a USHORT length before the value
+        private static bool IsText(byte type)
+        {
+            return type == 0xE7 || type == 0xA7;
+        }
+
         private static string Text(object value)
         {
             return value is DateTime ? ((DateTime)value).ToString("s") : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         // Parameter names match without regard to case, '@', '_' and trailing spaces
-        public static string Key(string name)
+        private static string Key(string name)
         {
             return name.Replace("@", "").Replace("_", "").Trim().ToLowerInvariant();
         }
