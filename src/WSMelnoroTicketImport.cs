@@ -683,7 +683,7 @@ namespace WSMelnoroTicketImport
                     objDAL.SetParameter("@transfer", SqlDbType.Int, 0, ParameterDirection.Input,transfer),
                     objDAL.SetParameter("@arrival_date", SqlDbType.DateTime, 0, ParameterDirection.Input,arrival_date),
                     objDAL.SetParameter("@arrival_time", SqlDbType.NVarChar, 5, ParameterDirection.Input,arrival_time),
-                    objDAL.SetParameter("@fare_bases", SqlDbType.Money, 0, ParameterDirection.Input,fare_bases),
+                    objDAL.SetParameter("@fare_bases", SqlDbType.NVarChar, 15, ParameterDirection.Input,fare_bases),
                     objDAL.SetParameter("@last_flight ", SqlDbType.Int, 0, ParameterDirection.Input,last_flight),
                     objDAL.SetParameter("@return", SqlDbType.BigInt, 0, ParameterDirection.Output,0)
                 };

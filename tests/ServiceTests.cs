@@ -125,12 +125,13 @@ namespace WSMelnoroTicketImport.Tests
 
             Assert.Equal(1, Call("FlightImport", "companycode", 7, "ticketnumber", "1000000007", "number", 1, "flight_number", "1"));
             Assert.Equal(1, Call("FlightImport", "companycode", 7, "ticketnumber", "1000000007", "number", 1, "flight_number", "2"));
-            Assert.Equal(1, Call("FlightImport", "companycode", 7, "ticketnumber", "1000000007", "number", 2, "last_flight", 1));
+            Assert.Equal(1, Call("FlightImport", "companycode", 7, "ticketnumber", "1000000007", "number", 2, "last_flight", 1, "fare_bases", "YOWTR"));
 
             List<Dictionary<string, Field>> flights = Db.Flights.FindAll(f => (string)f["ticketnumber"].Value == "1000000007");
             Assert.Equal(new[] { 1, 2 }, flights.Select(f => (int)f["number"].Value).OrderBy(n => n));
             Assert.Equal("2", flights.Single(f => (int)f["number"].Value == 1)["flightnumber"].Value);
             Assert.Equal(1, flights.Single(f => (int)f["number"].Value == 2)["lastflight"].Value);
+            Assert.Equal("YOWTR", flights.Single(f => (int)f["number"].Value == 2)["farebases"].Value);
         }
 
         [Fact]
